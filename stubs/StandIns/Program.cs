@@ -9,16 +9,17 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Web;
 
 switch (Path.GetFileNameWithoutExtension(Environment.ProcessPath)!.ToLowerInvariant())
 {
     case "pjapache":
-        string conf = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "..", "conf", "httpd.conf"));
-        var apache = TcpListener.Create(int.Parse(Regex.Match(conf, @"^\s*Listen\s+(\d+)", RegexOptions.Multiline).Groups[1].Value));
+        var conf = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "..", "conf", "httpd.conf"))
+            .Select(line => line.Trim().Split(' ', 2)).Where(words => words.Length == 2).ToList();
+        string Directive(string name) => conf.First(words => words[0] == name)[1].Trim('"');
+        var apache = TcpListener.Create(int.Parse(Directive("Listen")));
         apache.Start();
-        string root = Regex.Match(conf, @"^\s*DocumentRoot\s+""?([^""\r\n]+)", RegexOptions.Multiline).Groups[1].Value;
+        string root = Directive("DocumentRoot");
         Serve(apache, uri =>
         {
             string file = Path.Combine(root, Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'));
@@ -63,17 +64,20 @@ static void Serve(TcpListener listener, Func<Uri, (int, string, byte[])> answer)
         new Thread(() =>
         {
             using (client)
-            {
-                var stream = client.GetStream();
-                var reader = new StreamReader(stream);
-                string[] request = (reader.ReadLine() ?? "").Split(' ');
-                while (!string.IsNullOrEmpty(reader.ReadLine())) { }
-                var (status, type, body) = request.Length > 1 && request[0] == "GET"
-                    ? answer(new Uri(new Uri("http://localhost"), request[1]))
-                    : (405, "text/plain", Encoding.UTF8.GetBytes("Method Not Allowed"));
-                stream.Write(Encoding.ASCII.GetBytes($"HTTP/1.1 {status} {(HttpStatusCode)status}\r\nContent-Type: {type}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n"));
-                stream.Write(body);
-            }
+                try
+                {
+                    var stream = client.GetStream();
+                    var reader = new StreamReader(stream);
+                    string[] request = (reader.ReadLine() ?? "").Split(' ');
+                    while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                    var (status, type, body) = answer(new Uri(new Uri("http://localhost"), request.Length > 1 ? request[1] : "/"));
+                    stream.Write(Encoding.ASCII.GetBytes($"HTTP/1.1 {status} {(HttpStatusCode)status}\r\nContent-Type: {type}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n"));
+                    stream.Write(body);
+                }
+                catch (IOException)
+                {
+                    // the client went away
+                }
         }).Start();
     }
 }

@@ -50,11 +50,20 @@ namespace PJAppSrv.Tests
             MainForm.setRegValue("CheckForUpdates", "0");
         }
 
+        // A new panel. Mono's NotifyIcon(IContainer) does not join the container: its tray icon goes with the
+        // panel here, else its finalizer blocks the test run's end.
+        public static MainForm New()
+        {
+            MainForm panel = new MainForm();
+            panel.Disposed += (s, e) => Field<NotifyIcon>(panel, "notifyIcon1").Dispose();
+            return panel;
+        }
+
         // A panel after its Form1_Load.
         public static MainForm Start()
         {
             Settle();
-            MainForm panel = new MainForm();
+            MainForm panel = New();
             Call(panel, "Form1_Load");
             return panel;
         }

@@ -32,7 +32,7 @@ namespace PJAppSrv.Tests
         {
             Panel.Settle();
             MainForm.setRegValue("PhpManual", "/gone/Php52.chm");
-            using (MainForm panel = new MainForm())
+            using (MainForm panel = Panel.New())
             using (var warning = Panel.OnNextDialog(f => f.DialogResult = DialogResult.OK))
             {
                 Panel.Call(panel, "Form1_Load");
