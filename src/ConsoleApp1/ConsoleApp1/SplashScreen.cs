@@ -46,7 +46,7 @@ namespace PJAppSrv
         {
             MainForm.mySplashScreen = new SplashScreen();
             MainForm.mySplashScreen.Show();
-            MainForm.mySplashScreen.Refresh();
+            Application.DoEvents();
         }
 
         public static void HideSplash()
