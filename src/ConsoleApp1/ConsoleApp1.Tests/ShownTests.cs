@@ -38,18 +38,19 @@ namespace PJAppSrv.Tests
                 }
         }
 
-        // The URL is one that answers already: under Linux a port that nobody listens on refuses at once
-        // (Windows tries again for a while), so a URL of the Apache just started races its start.
+        // The URL is the Apache's, which answers only a while after the panel starts it.
         [Fact]
         public void AutorunStartsTheServersWhenTheUrlAnswersAndHides()
         {
-            using (Process server = UpdateServer())
-            using (MainForm panel = Autorun("http://localhost:8932/PJAppSrv/updates.php?mode=DET&ver=31\r\n"))
+            using (MainForm panel = Autorun("http://localhost/\r\n"))
+            using (var error = Panel.OnNextDialog(f => f.DialogResult = DialogResult.OK))
                 try
                 {
                     Assert.Null(MainForm.mySplashScreen);
+                    Assert.Throws<WebException>(() => WebRequest.Create("http://localhost/").GetResponse());
                     panel.Show();
-                    Assert.True(Panel.WaitFor(() => Panel.Running("pjmysqld")));
+                    Assert.True(Panel.WaitFor(() => Panel.Running("pjmysqld") || error.Tag != null));
+                    Assert.Null(error.Tag);
                     Assert.True(Panel.Running("pjapache"));
                     Assert.False(panel.Visible);
                 }
@@ -57,7 +58,6 @@ namespace PJAppSrv.Tests
                 {
                     File.Delete(AutorunIni);
                     Panel.Kill(panel);
-                    server.Kill();
                 }
         }
 

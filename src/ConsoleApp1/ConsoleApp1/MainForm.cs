@@ -923,7 +923,21 @@ namespace PJAppSrv
                 try
                 {
                     btStartApache_Click(null, null);
-                    request.GetResponse(); // VERIFY TO SUCCESS GET ELSE GO TO CATCH FOR STOP APACHE
+                    DateTime timeoutTime = DateTime.Now.AddMilliseconds(request.Timeout);
+                    while (true)
+                    {
+                        try
+                        {
+                            request.GetResponse(); // VERIFY TO SUCCESS GET ELSE GO TO CATCH FOR STOP APACHE
+                            break;
+                        }
+                        catch (WebException ex) when (ex.Status == WebExceptionStatus.ConnectFailure && DateTime.Now < timeoutTime) // APACHE NOT YET LISTENING
+                        {
+                            System.Threading.Thread.Sleep(250);
+                            request = (HttpWebRequest)HttpWebRequest.Create(url);
+                            request.Timeout = 20000; //20s
+                        }
+                    }
                     btStartMySql_Click(null, null);
                     openWebPage(url.Replace("\n", "").Replace("\r", ""));
                     this.Hide();
