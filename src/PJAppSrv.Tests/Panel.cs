@@ -15,7 +15,7 @@ namespace PJAppSrv.Tests
     // The panel in the home that stubs/start lays out (run/home), with the stand-ins it builds.
     static class Panel
     {
-        public static readonly string Home = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../../run/home"));
+        public static readonly string Home = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../run/home"));
 
         [DllImport("__Internal")]
         static extern int mono_runtime_set_main_args(int argc, string[] argv);
@@ -41,9 +41,11 @@ namespace PJAppSrv.Tests
             Registry.LocalMachine.CreateSubKey("SOFTWARE\\Brirolin\\PJAppSrv_v3").Close();
         }
 
-        // The stored settings that keep a start from asking: no stored paths, the MySQL notice seen, no update check.
+        // The stored settings that keep a start from asking: the home of an earlier start, no stored paths,
+        // the MySQL notice seen, no update check.
         public static void Settle()
         {
+            MainForm.setRegValue("RootPath", Home);
             foreach (string name in new[] { "PhpManual", "MySqlManual", "MySqlGuiAdmin" })
                 MainForm.setRegValue(name, "");
             MainForm.setRegValue("MySQLPassPopupShowed", "1");
