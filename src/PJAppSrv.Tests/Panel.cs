@@ -61,12 +61,12 @@ namespace PJAppSrv.Tests
             return panel;
         }
 
-        // A panel after its Form1_Load.
+        // A panel after its MainForm_Load.
         public static MainForm Start()
         {
             Settle();
             MainForm panel = New();
-            Call(panel, "Form1_Load");
+            Call(panel, "MainForm_Load");
             return panel;
         }
 

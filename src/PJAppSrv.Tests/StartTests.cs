@@ -35,7 +35,7 @@ namespace PJAppSrv.Tests
             using (MainForm panel = Panel.New())
             using (var warning = Panel.OnNextDialog(f => f.DialogResult = DialogResult.OK))
             {
-                Panel.Call(panel, "Form1_Load");
+                Panel.Call(panel, "MainForm_Load");
                 Assert.Equal("Warning", warning.Tag);
                 Assert.Equal("", MainForm.getRegValue("PhpManual", null));
                 Assert.False(panel.btPhpManual.Enabled);

@@ -51,7 +51,7 @@ namespace PJAppSrv.Tests
             {
                 panel.flagApache = true;
                 var closing = new FormClosingEventArgs(CloseReason.UserClosing, false);
-                Panel.Call(panel, "Form1_FormClosing", closing);
+                Panel.Call(panel, "MainForm_FormClosing", closing);
                 Assert.Equal("Warning", question.Tag);
                 Assert.True(closing.Cancel);
             }

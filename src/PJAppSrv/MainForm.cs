@@ -372,9 +372,9 @@ namespace PJAppSrv
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "PJAppSrv - v.3";
             this.TopMost = true;
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.MainForm_Load);
             this.Shown += new EventHandler(this.MainForm_Shown);
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
             this.groupBoxApache.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.ledApache)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
@@ -478,7 +478,7 @@ namespace PJAppSrv
             }
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void MainForm_Load(object sender, EventArgs e)
         {
             notifyIcon1.Icon = PJAppSrv.Properties.Resources.PJAS_00;
 
@@ -587,8 +587,8 @@ namespace PJAppSrv
             {
                 processName = "pjapache";
             }
-            Process[] apacheProcess = Process.GetProcessesByName(processName);
-            if (apacheProcess.Length > 0)
+            Process[] serverProcess = Process.GetProcessesByName(processName);
+            if (serverProcess.Length > 0)
             {
                 flagApache = true;
             }
@@ -600,8 +600,8 @@ namespace PJAppSrv
             {
                 processName = "pjmysqld";
             }
-            apacheProcess = Process.GetProcessesByName(processName);
-            if (apacheProcess.Length > 0)
+            serverProcess = Process.GetProcessesByName(processName);
+            if (serverProcess.Length > 0)
             {
                 flagMySql = true;
             }
@@ -681,7 +681,7 @@ namespace PJAppSrv
             Application.Exit();
         }
 
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (flagApache || flagMySql)
                 if (MessageBox.Show("Some server are running, do you really want to close the control interface?", "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
