@@ -483,7 +483,7 @@ namespace PJAppSrv
             notifyIcon1.Icon = PJAppSrv.Properties.Resources.PJAS_00;
 
             // find home directory
-            string executablePath = new DirectoryInfo(Application.ExecutablePath.ToString()).Parent.FullName; //path from executable directory
+            string executablePath = new DirectoryInfo(Application.ExecutablePath).Parent.FullName; //path from executable directory
             try
             {
                 if (Directory.GetDirectories(executablePath, "webapps").Length == 0)
@@ -917,7 +917,6 @@ namespace PJAppSrv
             if (File.Exists(getRegValue("RootPath", @"C:\Programs\PJAppSrv_v3") + "\\autorunurl.ini"))
             {
                 String url = File.ReadAllText(getRegValue("RootPath", @"C:\Programs\PJAppSrv_v3") + "\\autorunurl.ini");
-                WebClient client = new WebClient();
                 HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
                 request.Timeout = 20000; //20s
                 try
